@@ -7,9 +7,11 @@ using System.Windows.Forms;
 using System.IO;
 using System.Net.Mime;
 using System.Data.SQLite;
+using System.Threading;
 
 using OpenPop.Pop3;
 using OpenPop.Mime;
+using Message = OpenPop.Mime.Message;
 
 
 
@@ -49,13 +51,13 @@ namespace PopImagesParserNET
         public List<string> getImagesNames(List<Message> messages, string storePath)
         {
             List<string> names = new List<string>();
+            int c = 0;
             for (int i = 0; i < messages.Count; i++)
             {
 
                 Message message = messages[i];
                 System.Net.Mime.ContentType contentType1 = messages[i].Headers.ContentType;
                 List<MessagePart> attachments = message.FindAllAttachments();
-                int c = 0;
                 for (int j = 0; j < attachments.Count; j++)
                 {
                     MessagePart x = attachments[j];
@@ -80,9 +82,8 @@ namespace PopImagesParserNET
                     // generated name instead.
                     if (name == null || name == "" || name == "." || name == "..")
                     {
-                        // c restarts at zero for every message, so two messages with unnamed
-                        // images both produce test1.jpg and the later save overwrites the earlier
-                        // file.
+                        // c counts across all messages, so unnamed images of two messages get
+                        // test1.jpg and test2.jpg.
                         c++;
                         name = "test" + Convert.ToString(c) + ".jpg";
                     }
@@ -206,5 +207,196 @@ namespace PopImagesParserNET
 
 
 
+    }
+
+    public partial class Form1 : Form
+    {
+        public bool stopThread = false;
+
+        private DatabaseHelper db = new DatabaseHelper();
+        private ReportWriter reportWriter = null;
+        private long userId = -1;
+
+        public Form1()
+        {
+            InitializeComponent();
+            receiverComboBox.SelectedIndex = 0;
+        }
+
+        private void onUi(Action action)
+        {
+            if (InvokeRequired)
+                Invoke(action);
+            else
+                action();
+        }
+
+        public void SetText(String text)
+        {
+            onUi(() => statusLabel.Text = text);
+        }
+
+        /// <summary>
+        /// Lists a saved image, writes its name to the report and records it in pop.db.
+        /// </summary>
+        public void createNewImageListItem(String name)
+        {
+            onUi(() => imageListBox.Items.Add(name));
+            if (reportWriter != null)
+                reportWriter.write(name);
+            long size = new FileInfo(getPath() + "/" + name).Length;
+            if (!db.findImage(name, size))
+                db.saveImage(name, size, "", userId);
+        }
+
+        public ReportWriter getReportWriter()
+        {
+            return reportWriter;
+        }
+
+        public void setReportLabel(String text)
+        {
+            onUi(() => reportLabel.Text = text);
+        }
+
+        public String getMailBox()
+        {
+            return mailBoxTextBox.Text;
+        }
+
+        public bool getSeenCheckBoxValue()
+        {
+            return seenCheckBox.Checked;
+        }
+
+        public bool getMarkAsSeenCheckBoxValue()
+        {
+            return markAsSeenCheckBox.Checked;
+        }
+
+        public void setProgressBar(float percent)
+        {
+            onUi(() => progressBar.Value = (int)percent);
+        }
+
+        public String getPath()
+        {
+            return folderTextBox.Text;
+        }
+
+        public void closeReport()
+        {
+            if (reportWriter != null)
+                reportWriter.close();
+            reportWriter = null;
+        }
+
+        private void startButton_Click(object sender, EventArgs e)
+        {
+            Directory.CreateDirectory(getPath());
+            reportWriter = new ReportWriter(getPath() + "/report.txt");
+            userId = db.getUserId(userTextBox.Text);
+            emailLabel.Text = db.findEmail(userId);
+            imageListBox.Items.Clear();
+            progressBar.Value = 0;
+            stopThread = false;
+            startButton.Enabled = false;
+
+            int choice = receiverComboBox.SelectedIndex;
+            String host = hostTextBox.Text;
+            int port = Convert.ToInt32(portTextBox.Text);
+            bool ssl = sslCheckBox.Checked;
+            String user = userTextBox.Text;
+            String pass = passwordTextBox.Text;
+            bool recent = recentCheckBox.Checked;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    receive(choice, host, port, ssl, user, pass, recent);
+                }
+                catch (Exception ex)
+                {
+                    SetText(ex.Message);
+                }
+                closeReport();
+                onUi(() => startButton.Enabled = true);
+            });
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        private void receive(int choice, String host, int port, bool ssl, String user, String pass, bool recent)
+        {
+            String folder = getPath();
+            if (choice == 0)
+            {
+                PopReceiver pop = new PopReceiver(this);
+                if (!pop.connectToEmail(host, port, ssl, user, pass, recent))
+                {
+                    SetText(pop.ErrorMessage);
+                    return;
+                }
+                foreach (String name in pop.getImagesNames(pop.FetchAllMessages(), folder))
+                    createNewImageListItem(name);
+            }
+            else if (choice == 3)
+            {
+                IMapReceiver imap = new IMapReceiver(this);
+                if (!imap.connect(host, port, ssl, user, pass, recent))
+                {
+                    SetText(((IReceiver)imap).getErrorMessage());
+                    return;
+                }
+                List<long> uids = imap.fetchAttachmentUids();
+                imap.close();
+                IReceiver s22 = new S22(this);
+                if (!s22.connectToEmail(host, port, ssl, user, pass, recent))
+                {
+                    SetText(s22.getErrorMessage());
+                    return;
+                }
+                s22.FetchAllMessages(uids);
+            }
+            else
+            {
+                IReceiver receiver = choice == 1 ? (IReceiver)new IMapReceiver(this) : new S22(this);
+                if (!receiver.connectToEmail(host, port, ssl, user, pass, recent))
+                {
+                    SetText(receiver.getErrorMessage());
+                    return;
+                }
+                List<String> names = receiver.getImagesNames(receiver.FetchAllMessages(), folder);
+                // S22 lists its images itself as it saves them.
+                if (receiver is IMapReceiver)
+                    foreach (String name in names)
+                        createNewImageListItem(name);
+            }
+        }
+
+        private void stopButton_Click(object sender, EventArgs e)
+        {
+            stopThread = true;
+        }
+
+        private void imageListBox_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (imageListBox.SelectedItem == null)
+                return;
+            String name = (String)imageListBox.SelectedItem;
+            pictureBox.ImageLocation = getPath() + "/" + name;
+            commentTextBox.Text = db.findComment(name, userId);
+        }
+
+        private void saveCommentButton_Click(object sender, EventArgs e)
+        {
+            if (imageListBox.SelectedItem == null)
+                return;
+            String name = (String)imageListBox.SelectedItem;
+            if (db.updateComment(commentTextBox.Text, name, userId))
+                SetText("Comment saved for " + name);
+            else
+                SetText("Image not found in pop.db: " + name);
+        }
     }
 }

@@ -112,7 +112,7 @@ namespace PopImagesParserNET
                          form1.SetText("Attachment found:" + ex.FileName + "  " + progress);
                         Console.WriteLine("Attachment name" + ex.FileName);
                         String fileName = ex.FileName;
-                        fileName = System.IO.Path.GetFileName(fileName.Trim());
+                        fileName = System.IO.Path.GetFileName((fileName ?? "").Trim());
                         imageCount++;
                         // Attachments with no usable name get a generated name, e.g. the third
                         // image becomes test3.jpg.
@@ -124,9 +124,8 @@ namespace PopImagesParserNET
                         // WriteAllBytes overwrites an existing file with the same name.
                         File.WriteAllBytes(storePath + "/" + fileName, fileData);
 
-                        // The list holds the raw attachment name, which can differ from the
-                        // trimmed or generated name used on disk.
-                        selectedImages.Add(ex.FileName);
+                        // The list holds the name used on disk.
+                        selectedImages.Add(fileName);
                     }
                 }
 

@@ -95,8 +95,7 @@ namespace PopImagesParserNET
         }
 
         /// <summary>
-        /// Saves only the first image attachment of a message and returns true; later image
-        /// attachments in that message are neither saved nor counted.
+        /// Saves and counts every image attachment of a message; returns true when there was one.
         /// </summary>
         private bool getImage(Object ob,String storePath)
         {
@@ -132,10 +131,9 @@ namespace PopImagesParserNET
                          fileStream.Close(); 
 
                          form1.createNewImageListItem(name);
-                         return true;
                      }
                 }
-            return false;
+            return !isFirstAttachment;
         }
         
 
