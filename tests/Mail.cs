@@ -78,7 +78,7 @@ namespace Tests
 
         /// <summary>Fills in the window as a user would, presses Start and waits for the run to end.</summary>
         public Form1 Run(int receiver, String mailBox = "inbox", bool unseenOnly = false, bool markAsSeen = false,
-            bool recent = false, String password = "secret", Form1 form = null)
+            bool recent = false, String password = "secret", Form1 form = null, bool stop = false)
         {
             if (form == null)
             {
@@ -96,6 +96,8 @@ namespace Tests
             Get<CheckBox>(form, "recentCheckBox").Checked = recent;
             Get<ComboBox>(form, "receiverComboBox").SelectedIndex = receiver;
             Get<Button>(form, "startButton").PerformClick();
+            if (stop)
+                Get<Button>(form, "stopButton").PerformClick();
             Wait(form);
             return form;
         }
