@@ -35,6 +35,7 @@ namespace PopImagesParserNET
             // 
             // hostLabel
             // 
+            this.hostLabel.AutoSize = true;
             this.hostLabel.Location = new System.Drawing.Point(12, 15);
             this.hostLabel.Name = "hostLabel";
             this.hostLabel.Size = new System.Drawing.Size(75, 13);
@@ -49,6 +50,7 @@ namespace PopImagesParserNET
             // 
             // portLabel
             // 
+            this.portLabel.AutoSize = true;
             this.portLabel.Location = new System.Drawing.Point(12, 41);
             this.portLabel.Name = "portLabel";
             this.portLabel.Size = new System.Drawing.Size(75, 13);
@@ -63,6 +65,7 @@ namespace PopImagesParserNET
             // 
             // userLabel
             // 
+            this.userLabel.AutoSize = true;
             this.userLabel.Location = new System.Drawing.Point(12, 67);
             this.userLabel.Name = "userLabel";
             this.userLabel.Size = new System.Drawing.Size(75, 13);
@@ -76,6 +79,7 @@ namespace PopImagesParserNET
             // 
             // passwordLabel
             // 
+            this.passwordLabel.AutoSize = true;
             this.passwordLabel.Location = new System.Drawing.Point(12, 93);
             this.passwordLabel.Name = "passwordLabel";
             this.passwordLabel.Size = new System.Drawing.Size(75, 13);
@@ -90,6 +94,7 @@ namespace PopImagesParserNET
             // 
             // mailBoxLabel
             // 
+            this.mailBoxLabel.AutoSize = true;
             this.mailBoxLabel.Location = new System.Drawing.Point(12, 119);
             this.mailBoxLabel.Name = "mailBoxLabel";
             this.mailBoxLabel.Size = new System.Drawing.Size(75, 13);
@@ -104,6 +109,7 @@ namespace PopImagesParserNET
             // 
             // folderLabel
             // 
+            this.folderLabel.AutoSize = true;
             this.folderLabel.Location = new System.Drawing.Point(12, 145);
             this.folderLabel.Name = "folderLabel";
             this.folderLabel.Size = new System.Drawing.Size(75, 13);
@@ -177,7 +183,7 @@ namespace PopImagesParserNET
             // 
             this.emailLabel.Location = new System.Drawing.Point(12, 280);
             this.emailLabel.Name = "emailLabel";
-            this.emailLabel.Size = new System.Drawing.Size(278, 13);
+            this.emailLabel.Size = new System.Drawing.Size(278, 18);
             // 
             // progressBar
             // 
@@ -195,7 +201,7 @@ namespace PopImagesParserNET
             // 
             this.statusLabel.Location = new System.Drawing.Point(12, 485);
             this.statusLabel.Name = "statusLabel";
-            this.statusLabel.Size = new System.Drawing.Size(738, 13);
+            this.statusLabel.Size = new System.Drawing.Size(738, 18);
             // 
             // imageListBox
             // 

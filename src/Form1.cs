@@ -298,6 +298,9 @@ namespace PopImagesParserNET
             userId = db.getUserId(userTextBox.Text);
             emailLabel.Text = db.findEmail(userId);
             imageListBox.Items.Clear();
+            pictureBox.ImageLocation = null;
+            commentTextBox.Text = "";
+            reportLabel.Text = "";
             progressBar.Value = 0;
             stopThread = false;
             startButton.Enabled = false;
