@@ -118,7 +118,6 @@ namespace ImapX
         {
             this.folder = folder;
             this.uid = uid;
-            Attachments = new Attachment[0];
         }
 
         public long UId
