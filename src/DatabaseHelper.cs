@@ -17,18 +17,23 @@ namespace PopImagesParserNET
             SQLiteCommand sql_cmd;
             String query = "update popimages set comment=@comment where name=@image and popuser=@user;";
             bool found = false;
-            using(sql_cmd = new SQLiteCommand(query,sql_con))
+            try
             {
-                sql_cmd.Parameters.AddWithValue("@comment", comment);
-                sql_cmd.Parameters.AddWithValue("@image", image);
-                sql_cmd.Parameters.AddWithValue("@user", userId);
-                int rows=sql_cmd.ExecuteNonQuery();
-                if (rows > 0)
-                    found = true;
+                using(sql_cmd = new SQLiteCommand(query,sql_con))
+                {
+                    sql_cmd.Parameters.AddWithValue("@comment", comment);
+                    sql_cmd.Parameters.AddWithValue("@image", image);
+                    sql_cmd.Parameters.AddWithValue("@user", userId);
+                    int rows=sql_cmd.ExecuteNonQuery();
+                    if (rows > 0)
+                        found = true;
 
+                }
             }
-
-            sql_con.Close();
+            finally
+            {
+                sql_con.Close();
+            }
             return found;
         }
 
@@ -37,16 +42,21 @@ namespace PopImagesParserNET
             SQLiteConnection sql_con = this.getSqlConnection();
             String query = "select comment from popimages where name=@name and popuser=@popuser";
             String comment = null;
-            using(SQLiteCommand cmd = new SQLiteCommand(query,sql_con))
+            try
             {
-                cmd.Parameters.AddWithValue("@name", image);
-                cmd.Parameters.AddWithValue("@popuser", userId);
-                // Convert.ToString turns a missing row or NULL into an empty string, so an empty
-                // result is never null.
-                comment = Convert.ToString(cmd.ExecuteScalar());
+                using(SQLiteCommand cmd = new SQLiteCommand(query,sql_con))
+                {
+                    cmd.Parameters.AddWithValue("@name", image);
+                    cmd.Parameters.AddWithValue("@popuser", userId);
+                    // Convert.ToString turns a missing row or NULL into an empty string, so an empty
+                    // result is never null.
+                    comment = Convert.ToString(cmd.ExecuteScalar());
+                }
             }
-
-            sql_con.Close();
+            finally
+            {
+                sql_con.Close();
+            }
             return comment;
 
         }
@@ -56,13 +66,19 @@ namespace PopImagesParserNET
             String email="";
             SQLiteConnection sql_con = this.getSqlConnection();
             String query = "select email from popusers where id=@id";
-            using(SQLiteCommand cmd = new SQLiteCommand(query,sql_con))
+            try
             {
-                cmd.Parameters.AddWithValue("@id",id);
-                // A direct cast; a missing row gives null, and a non-text value throws.
-                email = (String)cmd.ExecuteScalar();
+                using(SQLiteCommand cmd = new SQLiteCommand(query,sql_con))
+                {
+                    cmd.Parameters.AddWithValue("@id",id);
+                    // A direct cast; a missing row gives null, and a non-text value throws.
+                    email = (String)cmd.ExecuteScalar();
+                }
             }
-            sql_con.Close();
+            finally
+            {
+                sql_con.Close();
+            }
             return email;
 
         }
@@ -72,20 +88,25 @@ namespace PopImagesParserNET
             bool found = false;
             SQLiteConnection sql_con = this.getSqlConnection();
             String query = "select popuser from popimages where name=@name and size=@size";
-            using(SQLiteCommand cmd = new SQLiteCommand(query, sql_con))
+            try
             {
-                cmd.Parameters.AddWithValue("@name", name);
-                cmd.Parameters.AddWithValue("@size", size);
-                object scalar = cmd.ExecuteScalar();
+                using(SQLiteCommand cmd = new SQLiteCommand(query, sql_con))
+                {
+                    cmd.Parameters.AddWithValue("@name", name);
+                    cmd.Parameters.AddWithValue("@size", size);
+                    object scalar = cmd.ExecuteScalar();
 
-                // A NULL popuser comes back as DBNull, which is not null, so the image still
-                // counts as found.
-                if (scalar != null)
-                    found = true;
+                    // A NULL popuser comes back as DBNull, which is not null, so the image still
+                    // counts as found.
+                    if (scalar != null)
+                        found = true;
 
+                }
             }
-
-            sql_con.Close();
+            finally
+            {
+                sql_con.Close();
+            }
             return found;
         }
 
@@ -94,14 +115,20 @@ namespace PopImagesParserNET
             long user_id = -1;
             SQLiteConnection sql_con = this.getSqlConnection();
             String query = "select id from popusers where email=@email";
-            using (SQLiteCommand cmd = new SQLiteCommand(query, sql_con))
+            try
             {
-                cmd.Parameters.AddWithValue("@email", email);
-                // With no matching row, Convert.ToInt64(null) gives 0, not the -1 set above.
-                user_id = Convert.ToInt64(cmd.ExecuteScalar());
+                using (SQLiteCommand cmd = new SQLiteCommand(query, sql_con))
+                {
+                    cmd.Parameters.AddWithValue("@email", email);
+                    // With no matching row, Convert.ToInt64(null) gives 0, not the -1 set above.
+                    user_id = Convert.ToInt64(cmd.ExecuteScalar());
 
+                }
             }
-            sql_con.Close();
+            finally
+            {
+                sql_con.Close();
+            }
             return user_id;
         }
         
@@ -120,14 +147,21 @@ namespace PopImagesParserNET
         public void saveImage(String name, long size, String comment, long userId)
         {
             String query = "insert into popimages(name,size,comment,popuser) values(@name,@size,@comment,@user);";
-            // The connection is not closed here when the command is disposed.
-            using (SQLiteCommand cmd = new SQLiteCommand(query, this.getSqlConnection()))
+            SQLiteConnection sql_con = this.getSqlConnection();
+            try
             {
-                cmd.Parameters.AddWithValue("@name", name);
-                cmd.Parameters.AddWithValue("@size", size);
-                cmd.Parameters.AddWithValue("@comment",comment);
-                cmd.Parameters.AddWithValue("@user", userId);
-                int rows = cmd.ExecuteNonQuery();
+                using (SQLiteCommand cmd = new SQLiteCommand(query, sql_con))
+                {
+                    cmd.Parameters.AddWithValue("@name", name);
+                    cmd.Parameters.AddWithValue("@size", size);
+                    cmd.Parameters.AddWithValue("@comment",comment);
+                    cmd.Parameters.AddWithValue("@user", userId);
+                    int rows = cmd.ExecuteNonQuery();
+                }
+            }
+            finally
+            {
+                sql_con.Close();
             }
         }
     }

@@ -99,9 +99,9 @@ namespace PopImagesParserNET
                 Attachment[] images = emailMessage.Attachments;
                 for (int i = 0; i < images.Count<Attachment>(); i++)
                 {
+                    // The flag stays set, so the check at the top of the outer loop ends it too.
                     if (form1.stopThread)
                     {
-                        form1.stopThread = false;
                         break;
                     }
                     Attachment ex = images[i];

@@ -73,7 +73,11 @@ namespace PopImagesParserNET
                         
                      
                         String name = file.Name;
-                        name = System.IO.Path.GetFileName(name.Trim());
+                        name = System.IO.Path.GetFileName((name ?? "").Trim());
+                        // An image with no name gets a generated one, e.g. the third image
+                        // becomes test3.jpg.
+                        if (name == "")
+                            name = "test" + Convert.ToString(selectedImages.Count + 1) + ".jpg";
                         selectedImages.Add(name);
 
                          // The cast assumes the attachment content is held in a MemoryStream; any
@@ -123,7 +127,11 @@ namespace PopImagesParserNET
                          form1.setReportLabel(string1);
                          
                          String name = file.Name;
-                         name = System.IO.Path.GetFileName(name.Trim());
+                         name = System.IO.Path.GetFileName((name ?? "").Trim());
+                         // An image with no name gets a generated one, e.g. the third image
+                         // becomes test3.jpg.
+                         if (name == "")
+                             name = "test" + Convert.ToString(imageAttachmentCount) + ".jpg";
                          System.IO.MemoryStream memoryStream=(System.IO.MemoryStream) file.ContentStream;
                          System.IO.FileStream fileStream = new System.IO.FileStream(storePath+"/"+name,System.IO.FileMode.Create,System.IO.FileAccess.Write,System.IO.FileShare.ReadWrite);
                          memoryStream.WriteTo(fileStream);

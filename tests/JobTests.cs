@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -24,8 +27,17 @@ namespace Tests
         {
             using (Mail mail = new Mail(new object[] { "INBOX" }.Concat(TwoMessages()).ToArray()))
             {
+                List<SQLiteConnection> opened = new List<SQLiteConnection>();
+                SQLiteConnectionEventHandler record = (sender, e) =>
+                {
+                    if (e.EventType == SQLiteConnectionEventType.Opened)
+                        lock (opened) opened.Add((SQLiteConnection)sender);
+                };
+                SQLiteConnection.Changed += record;
                 Form1 form = mail.Run(0);
+                SQLiteConnection.Changed -= record;
 
+                Assert.All(opened, connection => Assert.Equal(ConnectionState.Closed, connection.State));
                 Assert.Equal(new[] { "a.png", "test1.jpg", "b.png", "test2.jpg" }, Mail.Listed(form));
                 Assert.Equal(Mail.Png, File.ReadAllBytes(mail.Images + "/b.png"));
                 Assert.Equal("jpeg-1", File.ReadAllText(mail.Images + "/test1.jpg"));
@@ -166,6 +178,15 @@ namespace Tests
                 Form1 form = mail.Run(0, stop: true);
                 Assert.Empty(Mail.Listed(form));
                 Assert.Equal(4, Mail.Listed(mail.Run(0, form: form)).Length);
+
+                // Stop pressed while the IMAP Inbox job saves the first image of a message.
+                Label status = Mail.Get<Label>(form, "statusLabel");
+                status.TextChanged += (sender, e) =>
+                {
+                    if (status.Text.StartsWith("Attachment found:a.png"))
+                        Mail.Get<Button>(form, "stopButton").PerformClick();
+                };
+                Assert.Equal(new[] { "a.png" }, Mail.Listed(mail.Run(1, form: form)));
             }
         }
     }
