@@ -60,8 +60,8 @@ namespace PopImagesParserNET
                 List<MessagePart> attachments = message.FindAllAttachments();
                 for (int j = 0; j < attachments.Count; j++)
                 {
-                    MessagePart x = attachments[j];
-                    System.Net.Mime.ContentType contentType = x.ContentType;
+                    MessagePart attachment = attachments[j];
+                    System.Net.Mime.ContentType contentType = attachment.ContentType;
 
 
                     // Attachments whose media type does not contain "image" are skipped and do not
@@ -88,10 +88,10 @@ namespace PopImagesParserNET
                         name = "test" + Convert.ToString(c) + ".jpg";
                     }
 
-                    Console.WriteLine("Image found name:" + contentType.Name + " isAttachment:" + x.IsAttachment);
+                    Console.WriteLine("Image found name:" + contentType.Name + " isAttachment:" + attachment.IsAttachment);
 
                     FileInfo file = new FileInfo(storePath + "/" + name);
-                    x.Save(file);
+                    attachment.Save(file);
                     names.Add(name);
                 }
 

@@ -96,22 +96,22 @@ namespace PopImagesParserNET
                      emailMessage.Download(ImapX.Enums.MessageFetchMode.Headers | ImapX.Enums.MessageFetchMode.Body, false);
                         
                  
-                Attachment[] images = emailMessage.Attachments;
-                for (int i = 0; i < images.Count<Attachment>(); i++)
+                Attachment[] attachments = emailMessage.Attachments;
+                for (int i = 0; i < attachments.Count<Attachment>(); i++)
                 {
                     // The flag stays set, so the check at the top of the outer loop ends it too.
                     if (form1.stopThread)
                     {
                         break;
                     }
-                    Attachment ex = images[i];
-                    if (ex.ContentType.MediaType.Contains("image"))
+                    Attachment attachment = attachments[i];
+                    if (attachment.ContentType.MediaType.Contains("image"))
                     {
 
-                         ex.Download();
-                         form1.SetText("Attachment found:" + ex.FileName + "  " + progress);
-                        Console.WriteLine("Attachment name" + ex.FileName);
-                        String fileName = ex.FileName;
+                         attachment.Download();
+                         form1.SetText("Attachment found:" + attachment.FileName + "  " + progress);
+                        Console.WriteLine("Attachment name" + attachment.FileName);
+                        String fileName = attachment.FileName;
                         fileName = System.IO.Path.GetFileName((fileName ?? "").Trim());
                         imageCount++;
                         // Attachments with no usable name get a generated name, e.g. the third
@@ -120,7 +120,7 @@ namespace PopImagesParserNET
                             fileName = "test" + imageCount + ".jpg";
                         
                         
-                        byte[] fileData = ex.FileData;
+                        byte[] fileData = attachment.FileData;
                         // WriteAllBytes overwrites an existing file with the same name.
                         File.WriteAllBytes(storePath + "/" + fileName, fileData);
 
@@ -270,18 +270,18 @@ namespace PopImagesParserNET
             
             // A subfolder whose name contains the text overrides the choice above. The break
             // leaves only the inner loop, so a later parent can override again.
-            foreach(ImapX.Folder f in client.Folders)
+            foreach(ImapX.Folder folder in client.Folders)
             {
 
-                if(f.HasChildren)
+                if(folder.HasChildren)
                 {
                     
-                    foreach(ImapX.Folder i in f.SubFolders)
+                    foreach(ImapX.Folder subFolder in folder.SubFolders)
                     {
                         
-                        if(i.Name.ToLower().Contains(mailBox))
+                        if(subFolder.Name.ToLower().Contains(mailBox))
                         {
-                            toUse = i;
+                            toUse = subFolder;
                             break;
                         }
                     }

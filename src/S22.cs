@@ -64,9 +64,9 @@ namespace PopImagesParserNET
             {
                 System.Net.Mail.MailMessage message = (System.Net.Mail.MailMessage) ob;
 
-                System.Net.Mail.AttachmentCollection col = message.Attachments;
+                System.Net.Mail.AttachmentCollection attachments = message.Attachments;
                
-                foreach(System.Net.Mail.Attachment file in col)
+                foreach(System.Net.Mail.Attachment file in attachments)
                 {
                      if(file.ContentType.MediaType.Contains("image"))
                      {
@@ -104,11 +104,11 @@ namespace PopImagesParserNET
         private bool getImage(Object ob,String storePath)
         {
             ReportWriter writer = form1.getReportWriter();
-            String string1 = reportLabel;
+            String label = reportLabel;
                 System.Net.Mail.MailMessage message = (System.Net.Mail.MailMessage) ob;
-                System.Net.Mail.AttachmentCollection col = message.Attachments;
+                System.Net.Mail.AttachmentCollection attachments = message.Attachments;
                 bool isFirstAttachment = true;
-                foreach(System.Net.Mail.Attachment file in col)
+                foreach(System.Net.Mail.Attachment file in attachments)
                 {
                      if(file.ContentType.MediaType.Contains("image"))
                      {
@@ -122,9 +122,9 @@ namespace PopImagesParserNET
                          imageAttachmentCount++; 
                          // The label is rebuilt from reportLabel each time, so the counts replace
                          // the earlier ones instead of stacking.
-                         string1 = reportLabel+ "\r\n\r\nMessages with Image Attachment:"+Convert.ToString(imageMessageCount);
-                         string1 = string1 + "\r\nImages Attachment count:" + Convert.ToString(imageAttachmentCount);
-                         form1.setReportLabel(string1);
+                         label = reportLabel+ "\r\n\r\nMessages with Image Attachment:"+Convert.ToString(imageMessageCount);
+                         label = label + "\r\nImages Attachment count:" + Convert.ToString(imageAttachmentCount);
+                         form1.setReportLabel(label);
                          
                          String name = file.Name;
                          name = System.IO.Path.GetFileName((name ?? "").Trim());
