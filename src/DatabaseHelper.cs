@@ -156,7 +156,7 @@ namespace PopImagesParserNET
                     cmd.Parameters.AddWithValue("@size", size);
                     cmd.Parameters.AddWithValue("@comment",comment);
                     cmd.Parameters.AddWithValue("@user", userId);
-                    int rows = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                 }
             }
             finally

@@ -56,7 +56,6 @@ namespace PopImagesParserNET
             {
 
                 Message message = messages[i];
-                System.Net.Mime.ContentType contentType1 = messages[i].Headers.ContentType;
                 List<MessagePart> attachments = message.FindAllAttachments();
                 for (int j = 0; j < attachments.Count; j++)
                 {

@@ -45,7 +45,7 @@ namespace PopImagesParserNET
                 // check the return value before using it.
                 imClient.Connect();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 this.errorMessage = "Failed to connect to "+hostname+" useSSL:"+ssl;
                 return false;
@@ -155,7 +155,6 @@ namespace PopImagesParserNET
             client.Behavior.AutoDownloadBodyOnAccess = false;
             client.Behavior.MessageFetchMode = ImapX.Enums.MessageFetchMode.Full;
             ImapX.Collections.CommonFolderCollection folders = client.Folders;
-            ImapX.Folder inbox = folders.Inbox;
             
             form1.SetText("Download Messages Uids, Please be patient...");
             // X-GM-RAW only works on servers that support Gmail's extension; elsewhere the search
@@ -200,7 +199,7 @@ namespace PopImagesParserNET
             {
                 imClient.Connect();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 this.errorMessage = "Failed to connect to " + hostname + " useSSL:" + ssl;
                 return false;
@@ -231,13 +230,10 @@ namespace PopImagesParserNET
             form1.SetText("Successfully connected...");
             client.Behavior.AutoDownloadBodyOnAccess = false;
             client.Behavior.MessageFetchMode = ImapX.Enums.MessageFetchMode.Full;
-            ImapX.Collections.CommonFolderCollection folders = client.Folders;
-            ImapX.Folder inbox = folders.Inbox;
             form1.SetText("Downloading messages Uids, please be patient...");
 
             String mailBox = form1.getMailBox().ToLower();
 
-            ImapX.Collections.CommonFolderCollection someBox = client.Folders;
             // Inbox is the fallback when the name matches no known folder. The first branch that
             // matches wins, so "sent" in a name that also contains "all" picks All.
             ImapX.Folder toUse = client.Folders.Inbox;
@@ -293,7 +289,6 @@ namespace PopImagesParserNET
             // Backslashes, quotes and line breaks are removed so the text cannot end the quoted
             // X-GM-RAW query early.
             String searchBox = mailBox.Replace("\\", "").Replace("\"", "").Replace("\r", "").Replace("\n", "");
-            String filter = "X-GM-RAW \"(has:attachment in:"+searchBox+")";
             if (seen)
             {
                 all  =  toUse.Search("X-GM-RAW \"(has:attachment in:" + searchBox + " is:unread)\"", ImapX.Enums.MessageFetchMode.Full);

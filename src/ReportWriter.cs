@@ -14,7 +14,6 @@ namespace PopImagesParserNET
             // The file is created or truncated at once and written as ASCII, so non-ASCII
             // characters in report lines are not kept as written.
             this.fileName = fileName;
-            FileInfo file = new FileInfo(fileName);
             writer = new StreamWriter(fileName,false,Encoding.ASCII);
             writer.WriteLine("Report Generated on " + DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToShortTimeString());
             

@@ -103,7 +103,6 @@ namespace PopImagesParserNET
         /// </summary>
         private bool getImage(Object ob,String storePath)
         {
-            ReportWriter writer = form1.getReportWriter();
             String label = reportLabel;
                 System.Net.Mail.MailMessage message = (System.Net.Mail.MailMessage) ob;
                 System.Net.Mail.AttachmentCollection attachments = message.Attachments;
@@ -189,7 +188,6 @@ namespace PopImagesParserNET
             // Seen is derived as all minus unseen, e.g. 120 all and 30 unseen give 90 seen.
             long seenCount = (allUids.Count<uint>() - unseenUids.Count<uint>());
             long countAttachments = attUids.Count<long>();
-            long countMessagesWithAttachments = 0;
 
             this.reportLabel = reportLabel+ "\r\nAll:" + Convert.ToString(allUids.Count<uint>());
             this.reportLabel = reportLabel+ "\r\nUnseen:" + Convert.ToString(unseenUids.Count<uint>());
@@ -221,18 +219,6 @@ namespace PopImagesParserNET
 
 
             form1.SetText("Fetching Messages.Please wait...");
-
-            // uids is chosen here but the loop below uses attUids, so the seen checkbox does not
-            // affect which messages are fetched.
-            IEnumerable<uint> uids = null;
-            if(form1.getSeenCheckBoxValue())
-            {
-                uids = unseenUids;
-            }
-            else
-            {
-                uids = allUids;
-            }
 
             form1.SetText("Total Messages of interest:"+Convert.ToString(attUids.Count<long>()));
 
@@ -308,15 +294,9 @@ namespace PopImagesParserNET
         List<Object> IReceiver.FetchAllMessages()
         {
             ReportWriter writer = form1.getReportWriter();
-            String reportPath = form1.getPath() + "/report.txt";
             
 
             String defaultMailBox = client.DefaultMailbox;
-            IEnumerable<uint> allUids = client.Search(global::S22.Imap.SearchCondition.All(), defaultMailBox);
-            IEnumerable<uint> unseenUids = client.Search(global::S22.Imap.SearchCondition.Unseen(), defaultMailBox);
-            long seenCount = 0;
-            long unseenCount = 0;
-            long countAttachments = 0;
 
             form1.SetText("Fetching Messages.Please wait...");
 
@@ -341,14 +321,6 @@ namespace PopImagesParserNET
 
 
             List<Object> fetchedMessages = new List<Object>();
-            int found = 0;
-            // found is set to 250 when there are more than 350 messages, but the loop below still
-            // walks every uid.
-            if(uids.Count<uint>()>350)
-               found = 250;
-             else
-                found = uids.Count<uint>();
-
             int i = 0;
             foreach (uint uid in uids)
             {
