@@ -298,6 +298,7 @@ namespace PopImagesParserNET
             emailLabel.Text = db.findEmail(userId);
             imageListBox.Items.Clear();
             pictureBox.ImageLocation = null;
+            pictureBox.Image = null;
             commentTextBox.Text = "";
             reportLabel.Text = "";
             progressBar.Value = 0;
